@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using DungeonWorld.Controls.UrbanShadows;
 using ObmeRa.Shared.DW;
 using ObmeRa.Shared.PbtA;
+using VikingShared.DW;
 
 namespace DungeonWorld.Controls.DW
 {
@@ -35,6 +36,9 @@ namespace DungeonWorld.Controls.DW
 		border-bottom: 1px solid black;
 	}
 </style>";
+
+        [Inject]
+        DWMainController Game { get; set; }
 
         [Parameter]
         public EquipementItem Item { get; set; } = new EquipementItem();
@@ -174,6 +178,7 @@ namespace DungeonWorld.Controls.DW
 
         private async Task EditFinished(string details = null)
         {
+            await Game.StoreChangesOn(Player, details);
         }
 
         private async Task BoxClicked(int i)

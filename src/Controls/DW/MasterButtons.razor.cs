@@ -60,11 +60,11 @@ namespace DungeonWorld.Controls.DW
             builder.AddAttribute(1, "class", "ButtonsMenu");
             // Each button takes five sequence numbers because AddMenuButton uses sequence to
             // sequence + 3.
-            AddMenuButton(builder, 2, MainPageModes.PlayerManagement,
+            AddMenuButton(builder, 2, MainPageModes.PlayersManagementMenu,
                 EventCallback.Factory.Create<MouseEventArgs>(this, SetPlayerManagement), "PLAYER MANAGEMENT");
             AddMenuButton(builder, 7, MainPageModes.RunningGame,
                 EventCallback.Factory.Create<MouseEventArgs>(this, SetRunningGame), "RUNNING GAME");
-            AddMenuButton(builder, 12, MainPageModes.NPCs,
+            AddMenuButton(builder, 12, MainPageModes.NPC,
                 EventCallback.Factory.Create<MouseEventArgs>(this, () => { SetNPCs.InvokeAsync(); }), "NPCs");
             builder.CloseElement();
             builder.AddMarkupContent(17, StyleBlock);

@@ -8,11 +8,11 @@ using Microsoft.JSInterop;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using VikingBoardGames.Shared;
-using VikingBoardGames.Shared.DW;
-using VikingBoardGames.Shared.Enums;
-using VikingBoardGames.Shared.PbtA;
-using VikingBoardGames.Shared.UrbanShadows;
+using ObmeRa.Shared;
+using ObmeRa.Shared.DW;
+using ObmeRa.Shared.Enums;
+using ObmeRa.Shared.PbtA;
+using ObmeRa.Shared.UrbanShadows;
 using VikingShared.DW;
 using VikingShared.mqtt;
 
@@ -161,7 +161,7 @@ namespace DungeonWorld.Pages.DW
             await messages.Init("Master");
             messages.NewMQTTMessage += delegate (object? sender, RollMessage data)
             {
-                toastService.ShowInfo(data.CustomMessage, data.PlayerName);
+                toastService.ShowInfo($"{data.PlayerName}: {data.CustomMessage}");
             };
         }
 
@@ -338,6 +338,7 @@ namespace DungeonWorld.Pages.DW
 
         void DeletePlayer(DWPlayer player)
         {
+            Game.DeleteSheetOf(player);
         }
 
         /// <summary>
@@ -352,7 +353,7 @@ namespace DungeonWorld.Pages.DW
 
         void DownloadPlayer(string name)
         {
-
+            NavigationManager.NavigateTo($"download/{Uri.EscapeDataString(name)}", forceLoad: true);
         }
 
 
@@ -378,6 +379,7 @@ namespace DungeonWorld.Pages.DW
 
         async Task Reload()
         {
+            Game.LoadPlayers();
         }
 
         async Task LoadedFile(InputFileChangeEventArgs a)
@@ -905,7 +907,7 @@ namespace DungeonWorld.Pages.DW
             for (int o = 0; o < Player.MaxLoad; o++)
             {
                 builder.OpenComponent<RedCheckBox>(7);
-                builder.AddAttribute(8, "Style", Player.Load > Player.MaxLoad ? RedCheckBox.Styles.Red : RedCheckBox.Styles.Dark);
+                builder.AddAttribute(8, "Style", Player.Load > Player.MaxLoad ? RedCheckBox.Styles.RED : RedCheckBox.Styles.Diamond);
                 builder.AddAttribute(9, "Value", o < Player.Load);
                 builder.CloseComponent();
             }

@@ -1,16 +1,16 @@
 using Blazored.Toast.Services;
+using DungeonWorld.Controls.DW;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using ObmeRa.Shared;
 using ObmeRa.Shared.DW;
 using ObmeRa.Shared.Enums;
-using ObmeRa.Shared.HexLands;
 using ObmeRa.Shared.PbtA;
 using ObmeRa.Shared.UrbanShadows;
-using EvraTro;
-using EvraTro.DW;
-using EvraTro.mqtt;
+using VikingShared;
+using VikingShared.DW;
+using VikingShared.mqtt;
 
 namespace DungeonWorld.Pages.DW
 {
@@ -685,8 +685,8 @@ namespace DungeonWorld.Pages.DW
 					175,
 					"Style",
 					Player.Load > Player.MaxLoad
-						? DungeonWorld.Controls.UrbanShadows.RedCheckBox.Styles.BlueCheck
-						: DungeonWorld.Controls.UrbanShadows.RedCheckBox.Styles.RedBlackCheck
+						? DungeonWorld.Controls.UrbanShadows.RedCheckBox.Styles.RED
+						: DungeonWorld.Controls.UrbanShadows.RedCheckBox.Styles.Diamond
 				);
 				__builder.AddAttribute(176, "Value", (i < Player.Load));
 				__builder.CloseComponent();
@@ -1056,8 +1056,8 @@ namespace DungeonWorld.Pages.DW
 			);
 			__builder.CloseElement();
 			__builder.CloseElement();
-			// AvancedClassMovements starts empty and is filled only by ToggleMovment, so chosen
-			// advanced moves appear after the first toggle on this page.
+			// AvancedClassMovements is filled from the player's chosen advanced moves when the page
+			// starts, and rebuilt by ToggleMovment.
 			foreach (IMovement d in AvancedClassMovements)
 			{
 				__builder.OpenComponent<DungeonWorld.Controls.UrbanShadows.MovementViewer>(268);
@@ -1329,11 +1329,12 @@ namespace DungeonWorld.Pages.DW
 		bool IsEditingName = false;
 
 		/// <summary>
-		/// Builds the movement lists shown on the sheet and subscribes to roll notifications from
-		/// other players.
+		/// Loads the requested owner's sheet, builds the movement lists shown on it and subscribes to roll
+		/// notifications from the players.
 		/// </summary>
 		protected override async Task OnInitializedAsync()
 		{
+			Game.LoadSheetOf(RequestedPlayerName);
 			BasicMovements.Clear();
 			foreach (
 				DWMovementIDs id in DWMovementsService
@@ -1376,6 +1377,12 @@ namespace DungeonWorld.Pages.DW
 				}
 			}
 
+			AvancedClassMovements.Clear();
+			foreach (DWMovementIDs id in Player.ClassAdvancedMovments)
+			{
+				AvancedClassMovements.Add(DWMovementsService.DWMovsReference.GetMovement(id));
+			}
+
 			// Damage rolls always show as success; other rolls show 10 or more as success, 7 to 9
 			// as a warning and 6 or less as an error. For example, a result of 8 gives a warning
 			// toast.
@@ -1383,22 +1390,22 @@ namespace DungeonWorld.Pages.DW
 			{
 				if (s.isDamage)
 				{
-					toastService.ShowSuccess(s.CustomMessage, s.PlayerName + " : " + s.Result);
+					toastService.ShowSuccess(s.PlayerName + " : " + s.Result + " " + s.CustomMessage);
 				}
 				else
 				{
 					if (s.Result >= 10)
 					{
-						toastService.ShowSuccess(s.CustomMessage, s.PlayerName + " : " + s.Result);
+						toastService.ShowSuccess(s.PlayerName + " : " + s.Result + " " + s.CustomMessage);
 
 					}
 					else if (s.Result >= 7)
 					{
-						toastService.ShowWarning(s.CustomMessage, s.PlayerName + " : " + s.Result);
+						toastService.ShowWarning(s.PlayerName + " : " + s.Result + " " + s.CustomMessage);
 					}
 					else
 					{
-						toastService.ShowError(s.CustomMessage, s.PlayerName + " : " + s.Result);
+						toastService.ShowError(s.PlayerName + " : " + s.Result + " " + s.CustomMessage);
 					}
 				}
 			};
@@ -1569,6 +1576,6 @@ namespace DungeonWorld.Pages.DW
 		}
 		string EditDetails = "";
 
-		Enums.AvailableGames GameName = Enums.AvailableGames.DW;
+		AvailableGames GameName = AvailableGames.DW;
 	}
 }

@@ -1,0 +1,2 @@
+namespace DungeonWorld.Tests;
+public class Smoke { [Xunit.Fact] public void Runs() { } }
