@@ -51,7 +51,7 @@ public partial class DWMainController
 			Item("Bastón de espino", 1, "cerca, dos manos"), Item("Capa de hojas", 1, "1 armadura"),
 			new[] { Item("Zurrón de hierbas") }, Supply("Bayas secas", 3), Supply("Ungüento", 2), 3),
 		DWClasses.Ranger => NewSheet(profession, DiceTypes.d8, 8, 11, new[] { DWMovementIDs.Track, DWMovementIDs.Companion },
-			new EquipementItem { Name = "Arco largo", Explanation = "lejos", IsLoaded = true, IsAmunitionWeapon = true },
+			new EquipementItem { Name = "Arco largo", Explanation = "lejos", IsLoaded = true, IsAmunitionWeapon = true, Uses = 0, MaxUses = 2 },
 			Item("Cuero endurecido", 1, "1 armadura"),
 			new[] { Item("Cuchillo de caza") }, Supply("Raciones", 3), Supply("Flechas de repuesto", 3)),
 		DWClasses.Fighter => NewSheet(profession, DiceTypes.d10, 10, 12, new[] { DWMovementIDs.SignatureWeapon, DWMovementIDs.Shatter },

@@ -13,6 +13,7 @@ public class MQTTClient
 
 	readonly string host;
 	readonly int port;
+	readonly Queue<IMqttClient> clients = new();
 	IMqttClient client;
 
 	public event EventHandler<RollMessage> NewMQTTMessage;
@@ -30,6 +31,7 @@ public class MQTTClient
 	public async Task Init(string name)
 	{
 		client = new MqttClientFactory().CreateMqttClient();
+		clients.Enqueue(client);
 		client.ApplicationMessageReceivedAsync += e =>
 		{
 			var message = JsonSerializer.Deserialize<RollMessage>(e.ApplicationMessage.ConvertPayloadToString());
@@ -53,8 +55,15 @@ public class MQTTClient
 		await client.PublishStringAsync(RollsTopic, JsonSerializer.Serialize(message));
 	}
 
+	/// <summary>
+	/// Disconnects the oldest client. A page left by navigating within the tab is disposed after
+	/// the next page has connected, so the newest client must stay.
+	/// </summary>
 	public void Clean_Disconnect()
 	{
-		client?.DisconnectAsync();
+		if (clients.TryDequeue(out var oldest))
+		{
+			oldest.DisconnectAsync();
+		}
 	}
 }
