@@ -1,2 +1,0 @@
-namespace DungeonWorld.Tests;
-public class Smoke { [Xunit.Fact] public void Runs() { } }

@@ -1,0 +1,46 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using ObmeRa.Shared.DW;
+using VikingShared.DW;
+
+namespace DungeonWorld.Tests;
+
+/// <summary>
+/// One browser tab: the program's services and settings, with the sheets in the given folder, and
+/// the program's router showing a page.
+/// </summary>
+public sealed class Tab : IDisposable
+{
+	public BunitContext Context { get; } = new();
+	public IRenderedComponent<Routes> Page { get; private set; }
+
+	public Tab(string sheetsFolder)
+	{
+		Context.Services.AddSingleton<IConfiguration>(new ConfigurationBuilder()
+			.AddJsonFile("appsettings.json")
+			.AddInMemoryCollection(new Dictionary<string, string> { ["SheetsFolder"] = sheetsFolder })
+			.Build());
+		Context.Services.AddLogging();
+		GameServices.Add(Context.Services);
+	}
+
+	public NavigationManager Navigation => Context.Services.GetRequiredService<NavigationManager>();
+	public DWMainController Game => Context.Services.GetRequiredService<DWMainController>();
+	public DWPlayer Player => Context.Services.GetRequiredService<DWPlayer>();
+
+	/// <summary>
+	/// Opens the page at that url and waits until its start has finished: a page renders again once
+	/// its OnInitializedAsync, which connects to the broker, has completed.
+	/// </summary>
+	public Tab Open<TPage>(string url) where TPage : IComponent
+	{
+		Navigation.NavigateTo(url);
+		Page = Context.Render<Routes>();
+		Page.WaitForState(() => Page.FindComponent<TPage>().RenderCount > 1, TimeSpan.FromSeconds(5));
+		return this;
+	}
+
+	public void Dispose() => Context.Dispose();
+}
