@@ -18,15 +18,16 @@ public enum Characteristics
 /// </summary>
 public class USMovement : IMovement
 {
+	readonly MovementIDs id;
+	readonly Characteristics characteristic;
+
 	public USMovement(MovementIDs id, Characteristics characteristic)
 	{
-		ID = id;
-		Characteristic = characteristic;
+		this.id = id;
+		this.characteristic = characteristic;
 	}
 
-	public MovementIDs ID { get; }
-	public Characteristics Characteristic { get; }
-	public string Tittle => ID.ToString();
+	public string Tittle => id.ToString();
 	public MovementText PreCondition { get; set; } = new();
 	public MovementText ConsequencesOn6 { get; set; }
 	public MovementText ConsequencesOn79 { get; set; }
@@ -37,5 +38,5 @@ public class USMovement : IMovement
 
 	public bool HasRoll() => true;
 
-	public string ToUI() => "+" + Characteristic;
+	public string ToUI() => "+" + characteristic;
 }

@@ -154,7 +154,7 @@ namespace DungeonWorld.Pages.DW
 
         /// <summary>
         /// Connects the message client under the "Master" name before subscribing. Each incoming
-        /// roll message becomes an info toast titled with the player's name.
+        /// roll message becomes an info toast that starts with the player's name.
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
