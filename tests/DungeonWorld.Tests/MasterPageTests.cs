@@ -1,6 +1,8 @@
 using System.Text.Json;
 using Bunit;
 using DungeonWorld.Pages.DW;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
 using ObmeRa.Shared.DW;
 using Xunit;
 
@@ -28,7 +30,7 @@ public class MasterPageTests : IDisposable
 
 	async Task Create(string owner, string classButton)
 	{
-		Page.Find(".OwnerInput").Change(owner);
+		await Page.Find(".OwnerInput").ChangeAsync(new() { Value = owner });
 		await Page.FindAll(".PMfirstColumn button").Single(b => b.TextContent == classButton).ClickAsync(new());
 		Page.WaitForAssertion(() => Assert.Contains($"[ {owner} ]", Page.Find(".PMSecondColumn").TextContent));
 	}
@@ -36,12 +38,12 @@ public class MasterPageTests : IDisposable
 	Task ClickButton(string label) => Page.FindAll("button").First(b => b.TextContent == label).ClickAsync(new());
 
 	[Fact]
-	public void OpensOnPlayerManagementAndTheMenuMovesTheHighlight()
+	public async Task OpensOnPlayerManagementAndTheMenuMovesTheHighlight()
 	{
 		Assert.Equal("PLAYER MANAGEMENT", Page.Find(".activeMenuButton").TextContent);
-		Page.FindAll(".MenuButton").Single(b => b.TextContent == "RUNNING GAME").Click();
+		await Page.FindAll(".MenuButton").Single(b => b.TextContent == "RUNNING GAME").ClickAsync(new());
 		Assert.Equal("RUNNING GAME", Page.Find(".activeMenuButton").TextContent);
-		Page.FindAll(".MenuButton").Single(b => b.TextContent == "NPCs").Click();
+		await Page.FindAll(".MenuButton").Single(b => b.TextContent == "NPCs").ClickAsync(new());
 		Assert.Equal("NPCs", Page.Find(".activeMenuButton").TextContent);
 	}
 
@@ -68,11 +70,16 @@ public class MasterPageTests : IDisposable
 	}
 
 	[Fact]
-	public async Task DownloadSendsTheBrowserToTheOwnersFile()
+	public async Task DownloadGivesTheOwnersSheetAsItsFile()
 	{
 		await Create("ana luz", "Bardo");
 		await ClickButton("Download");
-		Assert.Equal("http://localhost/download/ana%20luz", master.Navigation.Uri);
+
+		using var program = new WebApplicationFactory<Program>().WithWebHostBuilder(host => host.UseSetting("SheetsFolder", folder));
+		var response = await program.CreateClient().GetAsync(new Uri(master.Navigation.Uri).PathAndQuery);
+		Assert.Equal("ana luz.json", response.Content.Headers.ContentDisposition.FileNameStar);
+		var sheet = JsonSerializer.Deserialize<DWPlayer>(await response.Content.ReadAsStringAsync());
+		Assert.Equal(("ana luz", DWClasses.Bard), (sheet.PlayerName, sheet.Profession));
 	}
 
 	[Fact]

@@ -121,16 +121,20 @@ public class RollTests : IDisposable
 	}
 
 	[Fact]
-	public async Task VerConnectsAgainForTheSheetInTheSameTab()
+	public async Task AfterVerEachRollShowsOnceInThatTab()
 	{
-		var tab = Open<DWMaster>("/");
+		var master = Open<DWMaster>("/");
 		var bob = Open<DWPlayerSheet>("/DW/bob");
 
-		await tab.Page.FindAll(".PMSecondColumn > div").First(row => row.TextContent.Contains("[ ana ]")).QuerySelectorAll("button")[2].ClickAsync(new());
-		tab.Page.WaitForState(() => tab.Page.FindComponent<DWPlayerSheet>().RenderCount > 1, Wait);
+		await master.Page.FindAll(".PMSecondColumn > div").First(row => row.TextContent.Contains("[ ana ]")).QuerySelectorAll("button")[2].ClickAsync(new());
+		var ana = master.Follow<DWPlayerSheet>();
+		tabs.Add(ana);
 		await ClickMove(bob, "Sigilo", "dice");
+		await ClickMove(ana, "Golpear", "dice");
 
-		WaitForToast(tab, @"^(?:success|warning|error): bob : \d+ Sigilo$");
+		WaitForToast(bob, @"ana : \d+ Golpear$");
+		WaitForToast(ana, @"ana : \d+ Golpear$");
+		Assert.Single(Toasts(ana), toast => toast.Contains("Sigilo"));
 	}
 
 	[Fact]

@@ -1,4 +1,5 @@
 using Bunit;
+using Bunit.TestDoubles;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -15,9 +16,11 @@ public sealed class Tab : IDisposable
 {
 	public BunitContext Context { get; } = new();
 	public IRenderedComponent<Routes> Page { get; private set; }
+	readonly string sheetsFolder;
 
 	public Tab(string sheetsFolder)
 	{
+		this.sheetsFolder = sheetsFolder;
 		Context.Services.AddSingleton<IConfiguration>(new ConfigurationBuilder()
 			.AddJsonFile("appsettings.json")
 			.AddInMemoryCollection(new Dictionary<string, string> { ["SheetsFolder"] = sheetsFolder })
@@ -40,6 +43,22 @@ public sealed class Tab : IDisposable
 		Page = Context.Render<Routes>();
 		Page.WaitForState(() => Page.FindComponent<TPage>().RenderCount > 1, TimeSpan.FromSeconds(5));
 		return this;
+	}
+
+	/// <summary>
+	/// Follows the page's last navigation as the browser does: a forced load ends this tab's
+	/// circuit and opens the address in a new one; any other navigation stays in this circuit.
+	/// </summary>
+	public Tab Follow<TPage>() where TPage : IComponent
+	{
+		if (!((BunitNavigationManager)Navigation).History.First().Options.ForceLoad)
+		{
+			Page.WaitForState(() => Page.FindComponent<TPage>().RenderCount > 1, TimeSpan.FromSeconds(5));
+			return this;
+		}
+		var url = Navigation.Uri;
+		Dispose();
+		return new Tab(sheetsFolder).Open<TPage>(url);
 	}
 
 	public void Dispose() => Context.Dispose();

@@ -342,13 +342,13 @@ namespace DungeonWorld.Pages.DW
         }
 
         /// <summary>
-        /// Fills the movement lists first, then navigates to the sheet route for this player's
-        /// name.
+        /// Fills the movement lists first, then loads the sheet route for this player's name as a
+        /// new page, so this page's client and handler end with it.
         /// </summary>
         void GoToPage(DWPlayer p)
         {
             InitCharacterSheet();
-            NavigationManager.NavigateTo($"DW/{p.PlayerName}");
+            NavigationManager.NavigateTo($"DW/{p.PlayerName}", forceLoad: true);
         }
 
         void DownloadPlayer(string name)

@@ -1562,6 +1562,7 @@ namespace DungeonWorld.Pages.DW
 
 		public async ValueTask DisposeAsync()
 		{
+			messages.Clean_Disconnect();
 		}
 
 		/// <summary>
