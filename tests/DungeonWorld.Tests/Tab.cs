@@ -41,6 +41,11 @@ public sealed class Tab : IDisposable
 	{
 		Navigation.NavigateTo(url);
 		Page = Context.Render<Routes>();
+		return Started<TPage>();
+	}
+
+	Tab Started<TPage>() where TPage : IComponent
+	{
 		Page.WaitForState(() => Page.FindComponent<TPage>().RenderCount > 1, TimeSpan.FromSeconds(5));
 		return this;
 	}
@@ -52,10 +57,7 @@ public sealed class Tab : IDisposable
 	public Tab Follow<TPage>() where TPage : IComponent
 	{
 		if (!((BunitNavigationManager)Navigation).History.First().Options.ForceLoad)
-		{
-			Page.WaitForState(() => Page.FindComponent<TPage>().RenderCount > 1, TimeSpan.FromSeconds(5));
-			return this;
-		}
+			return Started<TPage>();
 		var url = Navigation.Uri;
 		Dispose();
 		return new Tab(sheetsFolder).Open<TPage>(url);
