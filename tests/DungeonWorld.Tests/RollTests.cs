@@ -138,6 +138,26 @@ public class RollTests : IDisposable
 	}
 
 	[Fact]
+	public async Task AfterTheMonstersSheetAndBackWithinTheTabEachRollShowsOnce()
+	{
+		var master = Open<DWMaster>("/");
+		var bob = Open<DWPlayerSheet>("/DW/bob");
+
+		for (int i = 0; i < 2; i++)
+		{
+			master.Navigation.NavigateTo("DW/Monsters/");
+			master.Follow<DWPlayerSheet>();
+			master.Navigation.NavigateTo("/");
+			master.Follow<DWMaster>();
+		}
+		await ClickMove(bob, "Sigilo", "dice");
+		await ClickMove(bob, "Golpear", "dice");
+
+		WaitForToast(master, "^info: bob: Golpear$");
+		Assert.Equal(new[] { "info: bob: Sigilo" }, Toasts(master).Where(toast => toast.Contains("Sigilo")));
+	}
+
+	[Fact]
 	public async Task RollResultsCoverTheirWholeRange()
 	{
 		using var tab = new Tab(folder);

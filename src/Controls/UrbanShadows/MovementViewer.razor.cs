@@ -210,15 +210,13 @@ public class MovementViewer : ComponentBase
         {
             __builder.OpenElement(51, "div");
             __builder.AddAttribute(52, "class", "MovementContent");
-            // The null check covers only the main text. The option list below still dereferences
-            // PreCondition.
             if (Movement.PreCondition != null && Movement.PreCondition.MainText!="")
             {
                 __builder.OpenComponent<DecodedString>(53);
                 __builder.AddAttribute(54, "Value", Movement.PreCondition.MainText);
                 __builder.CloseComponent();
             }
-            if (Movement.PreCondition.Options != null && Movement.PreCondition.Options.Count > 0)
+            if (Movement.PreCondition?.Options != null && Movement.PreCondition.Options.Count > 0)
             {
                 __builder.OpenElement(55, "ul");
                 foreach (var item in Movement.PreCondition.Options)
@@ -426,10 +424,10 @@ public class MovementViewer : ComponentBase
     }
 
 	/// <summary>
-	/// This is async void, so exceptions from the roll request are not observed by the click
-	/// handler. Game is used without a null check here, unlike in the header.
+	/// The click handler awaits the roll request. Game is used without a null check here, unlike in
+	/// the header.
 	/// </summary>
-	private async void RollClicked()
+	private async Task RollClicked()
     {
 		await Game.RequestRoll(Movement, ObmeRa.Shared.DW.RollTypes.Normal);
     }

@@ -73,6 +73,7 @@ namespace DungeonWorld.Pages.DW
         List<IMovement> AdvancedMovements = new();
         List<IMovement> ClassMovements = new();
         List<IMovement> AvancedClassMovements = new();
+        EventHandler<RollMessage> RollToast;
 
         enum States { Character, StringSelector, MovementSelector, BackgroundSelector, StringEditing }
 
@@ -137,6 +138,12 @@ namespace DungeonWorld.Pages.DW
                     ClassMovements.Add(d);
             }
 
+            AvancedClassMovements.Clear();
+            foreach (var m in Player.ClassAdvancedMovments)
+            {
+                AvancedClassMovements.Add(DWMovementsService.DWMovsReference.GetMovement(m));
+            }
+
             BasicMovements.Clear();
             foreach (var m in DWMovementsService.DWMovsReference.BasicMovements)
             {
@@ -159,7 +166,7 @@ namespace DungeonWorld.Pages.DW
         protected override async Task OnInitializedAsync()
         {
             await messages.Init("Master");
-            messages.NewMQTTMessage += delegate (object? sender, RollMessage data)
+            messages.NewMQTTMessage += RollToast = delegate (object? sender, RollMessage data)
             {
                 toastService.ShowInfo($"{data.PlayerName}: {data.CustomMessage}");
             };
@@ -292,10 +299,11 @@ namespace DungeonWorld.Pages.DW
         }
 
         /// <summary>
-        /// Disconnects the message client when the component is disposed.
+        /// Detaches the roll toast and disconnects the message client when the component is disposed.
         /// </summary>
         public async ValueTask DisposeAsync()
         {
+            messages.NewMQTTMessage -= RollToast;
             messages.Clean_Disconnect();
         }
 
@@ -358,7 +366,7 @@ namespace DungeonWorld.Pages.DW
 
 
 
-        async void GeneratePlayersJson()
+        async Task GeneratePlayersJson()
         {
             await Game.RequestFullPlayersJson();
         }
@@ -689,8 +697,8 @@ namespace DungeonWorld.Pages.DW
             builder.AddAttribute(4, "class", "d-flex flex-column");
             builder.OpenElement(5, "div");
             builder.AddAttribute(6, "class", "d-flex w-100 align-items-center");
-            // Only STR gets the UpdateUI callback, so only a change there forces this page to
-            // redraw. The other stats go through RenderStat, which passes none.
+            // Every stat gets the UpdateUI callback, so a change to any of them redraws this page.
+            // The other stats go through RenderStat, which passes it too.
             builder.OpenComponent<StatViewer>(7);
             builder.AddAttribute(8, "Stat", DWStats.STR);
             builder.AddAttribute(9, "UpdateUI", EventCallback.Factory.Create(this, StateHasChanged));
@@ -866,6 +874,7 @@ namespace DungeonWorld.Pages.DW
             builder.OpenRegion(sequence);
             builder.OpenComponent<StatViewer>(0);
             builder.AddAttribute(1, "Stat", stat);
+            builder.AddAttribute(2, "UpdateUI", EventCallback.Factory.Create(this, StateHasChanged));
             builder.CloseComponent();
             builder.CloseRegion();
         }

@@ -222,8 +222,7 @@ namespace DungeonWorld.Pages.DW
 			__builder.AddAttribute(40, "class", "d-flex flex-column");
 			__builder.OpenElement(41, "div");
 			__builder.AddAttribute(42, "class", "d-flex w-100 align-items-center");
-			// Only the STR viewer gets UpdateUI, so only changes made through it make this page
-			// re-render.
+			// Every stat viewer gets UpdateUI, so a change to any stat makes this page re-render.
 			__builder.OpenComponent<DungeonWorld.Controls.DW.StatViewer>(43);
 			__builder.AddAttribute(44, "Stat", DWStats.STR);
 			__builder.AddAttribute(
@@ -238,10 +237,12 @@ namespace DungeonWorld.Pages.DW
 			__builder.AddMarkupContent(46, "\r\n\t\t\t\t\t\t\t");
 			__builder.OpenComponent<DungeonWorld.Controls.DW.StatViewer>(47);
 			__builder.AddAttribute(48, "Stat", DWStats.DEX);
+			__builder.AddAttribute(48, "UpdateUI", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, StateHasChanged));
 			__builder.CloseComponent();
 			__builder.AddMarkupContent(49, "\r\n\t\t\t\t\t\t\t");
 			__builder.OpenComponent<DungeonWorld.Controls.DW.StatViewer>(50);
 			__builder.AddAttribute(51, "Stat", DWStats.CON);
+			__builder.AddAttribute(51, "UpdateUI", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, StateHasChanged));
 			__builder.CloseComponent();
 			__builder.CloseElement();
 			__builder.AddMarkupContent(52, "\r\n\t\t\t\t\t\t");
@@ -249,14 +250,17 @@ namespace DungeonWorld.Pages.DW
 			__builder.AddAttribute(54, "class", "d-flex");
 			__builder.OpenComponent<DungeonWorld.Controls.DW.StatViewer>(55);
 			__builder.AddAttribute(56, "Stat", DWStats.INT);
+			__builder.AddAttribute(56, "UpdateUI", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, StateHasChanged));
 			__builder.CloseComponent();
 			__builder.AddMarkupContent(57, "\r\n\t\t\t\t\t\t\t");
 			__builder.OpenComponent<DungeonWorld.Controls.DW.StatViewer>(58);
 			__builder.AddAttribute(59, "Stat", DWStats.WIS);
+			__builder.AddAttribute(59, "UpdateUI", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, StateHasChanged));
 			__builder.CloseComponent();
 			__builder.AddMarkupContent(60, "\r\n\t\t\t\t\t\t\t");
 			__builder.OpenComponent<DungeonWorld.Controls.DW.StatViewer>(61);
 			__builder.AddAttribute(62, "Stat", DWStats.CHA);
+			__builder.AddAttribute(62, "UpdateUI", Microsoft.AspNetCore.Components.EventCallback.Factory.Create(this, StateHasChanged));
 			__builder.CloseComponent();
 			__builder.CloseElement();
 			__builder.CloseElement();
@@ -1326,6 +1330,7 @@ namespace DungeonWorld.Pages.DW
 		List<IMovement> AdvancedMovements = new();
 		List<IMovement> ClassMovements = new();
 		List<IMovement> AvancedClassMovements = new();
+		EventHandler<RollMessage> RollToast;
 		bool IsEditingName = false;
 
 		/// <summary>
@@ -1386,7 +1391,7 @@ namespace DungeonWorld.Pages.DW
 			// Damage rolls always show as success; other rolls show 10 or more as success, 7 to 9
 			// as a warning and 6 or less as an error. For example, a result of 8 gives a warning
 			// toast.
-			Game.ShowRol += (object? o, RollMessage s) =>
+			Game.ShowRol += RollToast = (object? o, RollMessage s) =>
 			{
 				if (s.isDamage)
 				{
@@ -1562,6 +1567,7 @@ namespace DungeonWorld.Pages.DW
 
 		public async ValueTask DisposeAsync()
 		{
+			Game.ShowRol -= RollToast;
 			messages.Clean_Disconnect();
 		}
 
