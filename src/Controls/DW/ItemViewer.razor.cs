@@ -90,9 +90,9 @@ namespace DungeonWorld.Controls.DW
             {
                 builder.OpenElement(12, "input");
                 builder.AddAttribute(13, "class", "ItemViewerInput " + (Item.IsLoaded ? "" : "Unselected") + " " + (Wide100 ? "w-100" : ""));
-                builder.AddAttribute(14, "onfocusout", EventCallback.Factory.Create<FocusEventArgs>(this, new Func<Task>(EditFinished)));
+                builder.AddAttribute(14, "onfocusout", EventCallback.Factory.Create<FocusEventArgs>(this, EditFinished));
                 builder.AddAttribute(15, "value", BindConverter.FormatValue(Item.Name));
-                builder.AddAttribute(16, "onchange", EventCallback.Factory.CreateBinder(this, new Action<string>(value => Item.Name = value), Item.Name));
+                builder.AddAttribute(16, "onchange", EventCallback.Factory.CreateBinder(this, value => Item.Name = value, Item.Name));
                 builder.SetUpdatesAttributeName("value");
                 builder.CloseElement();
             }

@@ -32,7 +32,7 @@ namespace DungeonWorld.Controls.UrbanShadows
                 return;
 
             builder.OpenElement(0, "img");
-            builder.AddAttribute(1, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(InternalClick)));
+            builder.AddAttribute(1, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, InternalClick));
             // Stops the click from reaching a clickable parent element.
             builder.AddEventStopPropagationAttribute(2, "onclick", true);
             builder.AddAttribute(3, "class", image.CssClass);

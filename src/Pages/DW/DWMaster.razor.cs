@@ -1174,7 +1174,7 @@ namespace DungeonWorld.Pages.DW
                     builder.OpenElement(21, "div");
                     builder.AddAttribute(22, "class", "MovementInSelectorItem  d-flex");
                     builder.OpenComponent<MovementViewer>(23);
-                    builder.AddAttribute(24, "Movement", (IMovement)m);
+                    builder.AddAttribute(24, "Movement", m);
                     builder.CloseComponent();
 
                     builder.OpenElement(25, "img");

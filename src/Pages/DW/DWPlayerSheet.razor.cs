@@ -82,7 +82,7 @@ namespace DungeonWorld.Pages.DW
 				"onclick",
 				Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(
 					this,
-					(System.Func<System.Threading.Tasks.Task>)FinishAllEdits
+					FinishAllEdits
 				)
 			);
 			__builder.OpenElement(3, "div");
@@ -102,7 +102,7 @@ namespace DungeonWorld.Pages.DW
 				"onclick",
 				Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(
 					this,
-					(System.Action)EditName
+					EditName
 				)
 			);
 			Microsoft.AspNetCore.Components.Web.WebRenderTreeBuilderExtensions.AddEventStopPropagationAttribute(
@@ -135,7 +135,7 @@ namespace DungeonWorld.Pages.DW
 				"onfocusout",
 				Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(
 					this,
-					(System.Func<System.Threading.Tasks.Task>)UpdatePlayerName
+					UpdatePlayerName
 				)
 			);
 			__builder.AddAttribute(
@@ -178,7 +178,7 @@ namespace DungeonWorld.Pages.DW
 					"onclick",
 					Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(
 						this,
-						(System.Action)ChooseMotivation
+						ChooseMotivation
 					)
 				);
 				__builder.AddMarkupContent(28, "Elejir motivación");
@@ -193,7 +193,7 @@ namespace DungeonWorld.Pages.DW
 					"onclick",
 					Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(
 						this,
-						(System.Action)ChooseMotivation
+						ChooseMotivation
 					)
 				);
 				__builder.AddContent(32, Player.Motivation);
@@ -363,7 +363,7 @@ namespace DungeonWorld.Pages.DW
 				"onclick",
 				Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(
 					this,
-					(System.Func<System.Threading.Tasks.Task>)RequestRollDamage
+					RequestRollDamage
 				)
 			);
 			__builder.AddMarkupContent(
@@ -982,7 +982,7 @@ namespace DungeonWorld.Pages.DW
 					"onclick",
 					Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(
 						this,
-						(System.Action)ChooseBackground
+						ChooseBackground
 					)
 				);
 				__builder.AddContent(242, "Elejir Trasfondo");
@@ -1005,7 +1005,7 @@ namespace DungeonWorld.Pages.DW
 					"EditButtonClicked",
 					Microsoft.AspNetCore.Components.EventCallback.Factory.Create(
 						this,
-						(System.Action)ChooseBackground
+						ChooseBackground
 					)
 				);
 				__builder.AddAttribute(248, "ShowEditButton", true);
@@ -1055,7 +1055,7 @@ namespace DungeonWorld.Pages.DW
 				"onclick",
 				Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(
 					this,
-					(System.Action)AdvancedMovementsSelector
+					AdvancedMovementsSelector
 				)
 			);
 			__builder.CloseElement();
@@ -1118,7 +1118,7 @@ namespace DungeonWorld.Pages.DW
 					"onclick",
 					Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(
 						this,
-						(System.Action)CloseSelection
+						CloseSelection
 					)
 				);
 				if (CurrentState == States.StringSelector)
