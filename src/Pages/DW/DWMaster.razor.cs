@@ -913,11 +913,11 @@ namespace DungeonWorld.Pages.DW
             // Draws one box per point of MaxLoad and fills the first Load of them. For example,
             // MaxLoad 9 with Load 11 fills all nine boxes and turns them red, because Load is over
             // the limit. MaxLoad 0 draws no boxes.
-            for (int o = 0; o < Player.MaxLoad; o++)
+            for (int i = 0; i < Player.MaxLoad; i++)
             {
                 builder.OpenComponent<RedCheckBox>(7);
                 builder.AddAttribute(8, "Style", Player.Load > Player.MaxLoad ? RedCheckBox.Styles.RED : RedCheckBox.Styles.Diamond);
-                builder.AddAttribute(9, "Value", o < Player.Load);
+                builder.AddAttribute(9, "Value", i < Player.Load);
                 builder.CloseComponent();
             }
             builder.CloseElement();

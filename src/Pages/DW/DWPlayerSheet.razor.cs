@@ -515,13 +515,13 @@ namespace DungeonWorld.Pages.DW
 			{
 				// The track is captured in a local so each remove handler keeps its own item
 				// rather than the loop index.
-				var Track = Player.Tracks[i];
+				var track = Player.Tracks[i];
 				__builder.OpenElement(137, "div");
 				__builder.AddAttribute(138, "class", "d-flex align-items-center");
 				__builder.OpenComponent<DungeonWorld.Controls.DW.PointsViewer>(
 					139
 				);
-				__builder.AddAttribute(140, "points", Track);
+				__builder.AddAttribute(140, "points", track);
 				__builder.AddAttribute(141, "Player", Player);
 				__builder.CloseComponent();
 				if (i == Player.Tracks.Count - 1)
@@ -580,7 +580,7 @@ namespace DungeonWorld.Pages.DW
 							{
 								// RemoveTrack already stores a change, so removing a track sends
 								// two stored messages.
-								await RemoveTrack(Track);
+								await RemoveTrack(track);
 								await Game.StoreChangesOn(
 									Player,
 									"eliminó un track"
@@ -710,13 +710,13 @@ namespace DungeonWorld.Pages.DW
 				);
 				__builder.OpenElement(178, "div");
 				__builder.AddAttribute(179, "class", "ItemPack");
-				foreach (EquipementItem p in Player.Equip.GoodWeapons)
+				foreach (EquipementItem item in Player.Equip.GoodWeapons)
 				{
 					__builder.OpenComponent<DungeonWorld.Controls.DW.ItemViewer>(
 					180
 				);
 					__builder.AddAttribute(181, "Player", Player);
-					__builder.AddAttribute(182, "Item", p);
+					__builder.AddAttribute(182, "Item", item);
 					// ItemViewer changes the Player itself and calls UpdateUI so this page redraws
 					// load and damage that depend on it.
 					__builder.AddAttribute(
@@ -739,13 +739,13 @@ namespace DungeonWorld.Pages.DW
 			{
 				__builder.OpenElement(184, "div");
 				__builder.AddAttribute(185, "class", "ItemPack");
-				foreach (EquipementItem q in Player.Equip.ArmorItems)
+				foreach (EquipementItem item in Player.Equip.ArmorItems)
 				{
 					__builder.OpenComponent<DungeonWorld.Controls.DW.ItemViewer>(
 					186
 				);
 					__builder.AddAttribute(187, "Player", Player);
-					__builder.AddAttribute(188, "Item", q);
+					__builder.AddAttribute(188, "Item", item);
 					__builder.AddAttribute(
 						189,
 						"UpdateUI",
@@ -766,13 +766,13 @@ namespace DungeonWorld.Pages.DW
 			{
 				__builder.OpenElement(190, "div");
 				__builder.AddAttribute(191, "class", "ItemPack");
-				foreach (EquipementItem y in Player.Equip.OtherItems)
+				foreach (EquipementItem item in Player.Equip.OtherItems)
 				{
 					__builder.OpenComponent<DungeonWorld.Controls.DW.ItemViewer>(
 					192
 				);
 					__builder.AddAttribute(193, "Player", Player);
-					__builder.AddAttribute(194, "Item", y);
+					__builder.AddAttribute(194, "Item", item);
 					__builder.AddAttribute(
 						195,
 						"UpdateUI",
@@ -793,13 +793,13 @@ namespace DungeonWorld.Pages.DW
 			{
 				__builder.OpenElement(196, "div");
 				__builder.AddAttribute(197, "class", "ItemPack");
-				foreach (EquipementItem z in Player.Equip.Misc)
+				foreach (EquipementItem item in Player.Equip.Misc)
 				{
 					__builder.OpenComponent<DungeonWorld.Controls.DW.ItemViewer>(
 					198
 				);
 					__builder.AddAttribute(199, "Player", Player);
-					__builder.AddAttribute(200, "Item", z);
+					__builder.AddAttribute(200, "Item", item);
 					__builder.AddAttribute(
 						201,
 						"UpdateUI",
@@ -876,14 +876,14 @@ namespace DungeonWorld.Pages.DW
 				);
 				__builder.OpenElement(214, "div");
 				__builder.AddAttribute(215, "class", "ItemPack");
-				foreach (EquipementItem x in Player.Equip.EditableItems)
+				foreach (EquipementItem item in Player.Equip.EditableItems)
 				{
 					__builder.OpenComponent<DungeonWorld.Controls.DW.ItemViewer>(
 					216
 				);
 					__builder.AddAttribute(217, "Wide100", true);
 					__builder.AddAttribute(218, "Player", Player);
-					__builder.AddAttribute(219, "Item", x);
+					__builder.AddAttribute(219, "Item", item);
 					__builder.AddAttribute(220, "IsEditable", true);
 					__builder.AddAttribute(
 						221,
@@ -1025,10 +1025,10 @@ namespace DungeonWorld.Pages.DW
 			__builder.CloseElement();
 			// ClassMovements is filled once at initialization, so later changes to
 			// Player.ClassMovments show only after reloading the page.
-			foreach (IMovement c in ClassMovements)
+			foreach (IMovement movement in ClassMovements)
 			{
 				__builder.OpenComponent<DungeonWorld.Controls.UrbanShadows.MovementViewer>(255);
-				__builder.AddAttribute(256, "Movement", c);
+				__builder.AddAttribute(256, "Movement", movement);
 				__builder.CloseComponent();
 			}
 
@@ -1062,10 +1062,10 @@ namespace DungeonWorld.Pages.DW
 			__builder.CloseElement();
 			// AvancedClassMovements is filled from the player's chosen advanced moves when the page
 			// starts, and rebuilt by ToggleMovment.
-			foreach (IMovement d in AvancedClassMovements)
+			foreach (IMovement movement in AvancedClassMovements)
 			{
 				__builder.OpenComponent<DungeonWorld.Controls.UrbanShadows.MovementViewer>(268);
-				__builder.AddAttribute(269, "Movement", d);
+				__builder.AddAttribute(269, "Movement", movement);
 				__builder.CloseComponent();
 			}
 
@@ -1081,26 +1081,26 @@ namespace DungeonWorld.Pages.DW
 			__builder.AddAttribute(274, "class", "MovementsGroup");
 			__builder.AddMarkupContent(275,
 				"<div class=\"MovementsGroupTittle\">Movimientos comunes</div>");
-			foreach (IMovement e in BasicMovements)
+			foreach (IMovement movement in BasicMovements)
 			{
 				__builder.OpenComponent<
 					DungeonWorld.Controls.UrbanShadows.MovementViewer
 				>(
 					276
 				);
-				__builder.AddAttribute(277, "Movement", e);
+				__builder.AddAttribute(277, "Movement", movement);
 				__builder.CloseComponent();
 			}
 			__builder.AddMarkupContent(278,
 								"<div class=\"MovementsGroupTittle\"></div>");
-			foreach (IMovement f in AdvancedMovements)
+			foreach (IMovement movement in AdvancedMovements)
 			{
 				__builder.OpenComponent<
 					DungeonWorld.Controls.UrbanShadows.MovementViewer
 				>(
 					279
 				);
-				__builder.AddAttribute(280, "Movement", f);
+				__builder.AddAttribute(280, "Movement", movement);
 				__builder.CloseComponent();
 			}
 			__builder.CloseElement();
@@ -1468,10 +1468,10 @@ namespace DungeonWorld.Pages.DW
 			List<DWMovementIDs> movements = DWMovementsService.DWMovsReference
 				.GetAdvancedMovementsFor(Player.Profession);
 			MovmentsForAdvancedSelector.Clear();
-			foreach (DWMovementIDs c in movements)
+			foreach (DWMovementIDs id in movements)
 			{
 				MovmentsForAdvancedSelector.Add(
-					DWMovementsService.DWMovsReference.GetMovement(c)
+					DWMovementsService.DWMovsReference.GetMovement(id)
 				);
 			}
 
