@@ -131,31 +131,29 @@ namespace DungeonWorld.Pages.DW
 
             // Class movement IDs with no matching movement are skipped. The basic and advanced
             // lists below add whatever GetMovement returns without that check.
-            foreach (var m in Player.ClassMovments)
+            foreach (var id in Player.ClassMovments)
             {
-                var d = DWMovementsService.DWMovsReference.GetMovement(m);
-                if (d != null)
-                    ClassMovements.Add(d);
+                var movement = DWMovementsService.DWMovsReference.GetMovement(id);
+                if (movement != null)
+                    ClassMovements.Add(movement);
             }
 
             AvancedClassMovements.Clear();
-            foreach (var m in Player.ClassAdvancedMovments)
+            foreach (var id in Player.ClassAdvancedMovments)
             {
-                AvancedClassMovements.Add(DWMovementsService.DWMovsReference.GetMovement(m));
+                AvancedClassMovements.Add(DWMovementsService.DWMovsReference.GetMovement(id));
             }
 
             BasicMovements.Clear();
-            foreach (var m in DWMovementsService.DWMovsReference.BasicMovements)
+            foreach (var id in DWMovementsService.DWMovsReference.BasicMovements)
             {
-                var d = DWMovementsService.DWMovsReference.GetMovement(m);
-                BasicMovements.Add(d);
+                BasicMovements.Add(DWMovementsService.DWMovsReference.GetMovement(id));
             }
 
             AdvancedMovements.Clear();
-            foreach (var m in DWMovementsService.DWMovsReference.AdvancedMovements)
+            foreach (var id in DWMovementsService.DWMovsReference.AdvancedMovements)
             {
-                var d = DWMovementsService.DWMovsReference.GetMovement(m);
-                AdvancedMovements.Add(d);
+                AdvancedMovements.Add(DWMovementsService.DWMovsReference.GetMovement(id));
             }
         }
 
@@ -275,10 +273,9 @@ namespace DungeonWorld.Pages.DW
             // The shown advanced list is rebuilt from the player's ID list, so it follows that
             // list's order rather than the selector's.
             AvancedClassMovements.Clear();
-            foreach (var m in Player.ClassAdvancedMovments)
+            foreach (var id in Player.ClassAdvancedMovments)
             {
-                var d = DWMovementsService.DWMovsReference.GetMovement(m);
-                AvancedClassMovements.Add(d);
+                AvancedClassMovements.Add(DWMovementsService.DWMovsReference.GetMovement(id));
             }
 
             StateHasChanged();

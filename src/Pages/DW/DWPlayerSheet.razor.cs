@@ -1217,7 +1217,7 @@ namespace DungeonWorld.Pages.DW
 						__builder.AddAttribute(
 							303,
 							"class",
-							"MovementInSelectorItem" + "  " + "d-flex"
+							"MovementInSelectorItem  d-flex"
 						);
 						__builder.OpenComponent<
 							DungeonWorld.Controls.UrbanShadows.MovementViewer
@@ -1347,10 +1347,7 @@ namespace DungeonWorld.Pages.DW
 					.BasicMovements
 			)
 			{
-				DWMovement m = DWMovementsService
-					.DWMovsReference
-					.GetMovement(id);
-				BasicMovements.Add(m);
+				BasicMovements.Add(DWMovementsService.DWMovsReference.GetMovement(id));
 			}
 
 			AdvancedMovements.Clear();
@@ -1360,10 +1357,7 @@ namespace DungeonWorld.Pages.DW
 					.AdvancedMovements
 			)
 			{
-				DWMovement m = DWMovementsService
-					.DWMovsReference
-					.GetMovement(id);
-				AdvancedMovements.Add(m);
+				AdvancedMovements.Add(DWMovementsService.DWMovsReference.GetMovement(id));
 			}
 
 			ClassMovements.Clear();
@@ -1547,8 +1541,7 @@ namespace DungeonWorld.Pages.DW
 			AvancedClassMovements.Clear();
 			foreach (DWMovementIDs id in Player.ClassAdvancedMovments)
 			{
-				DWMovement m = DWMovementsService.DWMovsReference.GetMovement(id);
-				AvancedClassMovements.Add(m);
+				AvancedClassMovements.Add(DWMovementsService.DWMovsReference.GetMovement(id));
 			}
 
 			StateHasChanged();
